@@ -1017,7 +1017,7 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
               String newNavItemName = navItemToChange.Name;
               // Same extension stripping as for signal sets, so that a navigator rename and a
               // component rename converge on one name.
-              if ( navItemToChange.Name.Contains( ".stz" ) )
+              if ( navItemToChange.Name.Contains( Resources.NonLocalizable.Resources.SignalEditorFileExtension ) )
               {
                 newNavItemName = Path.GetFileNameWithoutExtension( navItemToChange.Name );
               }
@@ -1180,9 +1180,9 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
               OnNavigatorItemPropertyChange( navItemToChange, new object[] { "Name", navItemToChange.Name, element.Name } );
               
               String newNavItemName = navItemToChange.Name;
-              // Navigator names may still carry ".stz". The extension is stripped before
-              // comparing, e.g. "Set.stz" vs "Set".
-              if ( navItemToChange.Name.Contains( ".stz" ) )
+              // Navigator names carry the file extension. It is stripped before
+              // comparing, e.g. "Set.sdf" vs "Set".
+              if ( navItemToChange.Name.Contains( Resources.NonLocalizable.Resources.SignalEditorFileExtension ) )
               {
                 newNavItemName = Path.GetFileNameWithoutExtension( navItemToChange.Name );
               }
@@ -2909,7 +2909,7 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
 
       try
       {
-        DownloadInternal( item );
+        download = DownloadInternal( item );
       }
       catch ( StimulusException localEx )
       {
@@ -2921,8 +2921,6 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
         MessageAdapter.Instance.SendInternalError( "1011", ex.ToString() );
       }
       System.Windows.Forms.Cursor.Current = cursor;
-      // Always returns false: the result of DownloadInternal is discarded, and failures are
-      // reported through messages.
       return download;
     }
 
@@ -3159,9 +3157,9 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
                   if ( item.IsViewOpen )
                   {
                     // Only items whose view is open are persisted, each stored as the signal set
-                    // name plus ".stz". The counter increments only for written entries, so keys
+                    // name plus the file extension. The counter increments only for written entries, so keys
                     // stay contiguous for ReadProjectExperimentInformation.
-                    stream.WriteData( "File_" + counter.ToString(), item.Generator.SignalDescriptionSet.Name + ".stz" );
+                    stream.WriteData( "File_" + counter.ToString(), item.Generator.SignalDescriptionSet.Name + Resources.NonLocalizable.Resources.SignalEditorFileExtension );
                     counter++;
                   }
                 }
@@ -3184,7 +3182,7 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
                 {
                   if ( item.IsViewOpen )
                   {
-                    stream.WriteData( "File_" + counter.ToString(), item.SignalSet.Name + ".stz" );
+                    stream.WriteData( "File_" + counter.ToString(), item.SignalSet.Name + Resources.NonLocalizable.Resources.SignalEditorFileExtension );
                     counter++;
                   }
                 }

@@ -4,6 +4,7 @@ using torneTec.SignalEditor.ViewLibrary;
 
 using HILAPI.torneTec.MAPort.Error;
 using HILAPI.torneTec.MAPort.Stimulus;
+using HilSignalGenerator = HILAPI.torneTec.MAPort.Stimulus.SignalGenerator;
 
 using System;
 using System.Runtime.InteropServices;
@@ -208,7 +209,7 @@ namespace torneTec.SignalEditor.ControlDeskAdapter.Automation
                 {
                     // If no generator matches the ID, the getter returns an empty string instead
                     // of throwing.
-                    SignalGenerator generator = AdapterController.Instance.GetSignalGeneratorByNavItemID(this.navigatorItemID);
+                    HilSignalGenerator generator = AdapterController.Instance.GetSignalGeneratorByNavItemID(this.navigatorItemID);
                     string variableName = "";
 
                     if (generator != null)
@@ -256,7 +257,7 @@ namespace torneTec.SignalEditor.ControlDeskAdapter.Automation
         {
             try
             {
-                SignalGenerator generator = AdapterController.Instance.GetSignalGeneratorByNavItemID(this.navigatorItemID);
+                HilSignalGenerator generator = AdapterController.Instance.GetSignalGeneratorByNavItemID(this.navigatorItemID);
 
                 if (generator != null)
                 {

@@ -7,6 +7,7 @@ using torneTec.SignalEditor.ViewLibrary;
 using torneTec.ToolAutomation.ControlDeskNG;
 using torneTec.ToolAutomation.ControlDeskNG.Internal;
 using HILAPI.torneTec.MAPort.Stimulus;
+using HilSignalGenerator = HILAPI.torneTec.MAPort.Stimulus.SignalGenerator;
 using ASAM.HILAPI.Interfaces.Common.Signal;
 
 namespace torneTec.SignalEditor.ControlDeskAdapter.Automation
@@ -31,7 +32,7 @@ namespace torneTec.SignalEditor.ControlDeskAdapter.Automation
             {
                 mappingList = new List<SignalGeneratorMapping>();
                 this.navigatorItemID = navigatorItemID;
-                SignalGenerator gen = AdapterController.Instance.GetSignalGeneratorByNavItemID(this.navigatorItemID);
+                HilSignalGenerator gen = AdapterController.Instance.GetSignalGeneratorByNavItemID(this.navigatorItemID);
                 List<string> allsymbols = this.GetAllLinkableSymbols(gen.SignalDescriptionSet);                
                 foreach (string symbol in allsymbols)
                 {
@@ -65,7 +66,7 @@ namespace torneTec.SignalEditor.ControlDeskAdapter.Automation
             bool valid = false;
             try
             {
-                SignalGenerator gen = AdapterController.Instance.GetSignalGeneratorByNavItemID(this.navigatorItemID);
+                HilSignalGenerator gen = AdapterController.Instance.GetSignalGeneratorByNavItemID(this.navigatorItemID);
                 if (gen != null)
                 {
                     valid = true;
@@ -189,7 +190,7 @@ namespace torneTec.SignalEditor.ControlDeskAdapter.Automation
         {
             try
             {
-                SignalGenerator gen = AdapterController.Instance.GetSignalGeneratorByNavItemID(this.navigatorItemID);
+                HilSignalGenerator gen = AdapterController.Instance.GetSignalGeneratorByNavItemID(this.navigatorItemID);
                 if (gen != null)
                 {
                     AdapterController.Instance.ResetMapping(gen);

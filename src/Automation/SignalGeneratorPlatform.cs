@@ -2,6 +2,7 @@ using torneTec.Common.Automation;
 using torneTec.SignalEditor.ViewLibrary;
 using torneTec.ToolAutomation.ControlDeskNG.Internal;
 using HILAPI.torneTec.MAPort.Stimulus;
+using HilSignalGenerator = HILAPI.torneTec.MAPort.Stimulus.SignalGenerator;
 using torneTec.ToolAutomation.ControlDeskNG;
 using System;
 
@@ -38,7 +39,7 @@ namespace torneTec.SignalEditor.ControlDeskAdapter.Automation
             {
                 try
                 {
-                    SignalGenerator gen = AdapterController.Instance.GetSignalGeneratorByNavItemID(this.navigatorItemID);
+                    HilSignalGenerator gen = AdapterController.Instance.GetSignalGeneratorByNavItemID(this.navigatorItemID);
                     return gen != null;
                 }
                 catch (System.Exception ex)
@@ -55,7 +56,7 @@ namespace torneTec.SignalEditor.ControlDeskAdapter.Automation
         {
             try
             {
-                SignalGenerator gen = AdapterController.Instance.GetSignalGeneratorByNavItemID(this.navigatorItemID);
+                HilSignalGenerator gen = AdapterController.Instance.GetSignalGeneratorByNavItemID(this.navigatorItemID);
                 // If the generator is gone, nothing happens here; the public Activate has already
                 // thrown in that case after its IsValid check.
                 if (gen != null)
@@ -76,7 +77,7 @@ namespace torneTec.SignalEditor.ControlDeskAdapter.Automation
             {
                 try
                 {
-                    SignalGenerator gen = AdapterController.Instance.GetSignalGeneratorByNavItemID(this.navigatorItemID);
+                    HilSignalGenerator gen = AdapterController.Instance.GetSignalGeneratorByNavItemID(this.navigatorItemID);
                     if (gen != null)
                     {
                         // The platform counts as active when its name matches the generator's

@@ -1,4 +1,5 @@
 using HILAPI.torneTec.MAPort.Stimulus;
+using HilSignalGenerator = HILAPI.torneTec.MAPort.Stimulus.SignalGenerator;
 using torneTec.SignalEditor.ControlDeskAdapter;
 using torneTec.SignalEditor.ViewLibrary;
 using System;
@@ -40,7 +41,7 @@ namespace torneTec.SignalEditor.ControlDeskAdapter.Automation
                 this.platformList = new List<SignalGeneratorPlatform>();
                 this.navigatorItemID = navigatorItemID;
 
-                SignalGenerator generator = AdapterController.Instance.GetSignalGeneratorByNavItemID(this.navigatorItemID);
+                HilSignalGenerator generator = AdapterController.Instance.GetSignalGeneratorByNavItemID(this.navigatorItemID);
                 if (generator != null)
                 {
                     string[] platforms = this.GetAvailablePlatforms(generator);
@@ -71,7 +72,7 @@ namespace torneTec.SignalEditor.ControlDeskAdapter.Automation
         /// </summary>
         /// <param name="hilapiGen">The signal generator</param>
         /// <returns>The list of availableplatforms as string array</returns>
-        private string[] GetAvailablePlatforms(SignalGenerator hilapiGen)
+        private string[] GetAvailablePlatforms(HilSignalGenerator hilapiGen)
         {
             try
             {
@@ -107,7 +108,7 @@ namespace torneTec.SignalEditor.ControlDeskAdapter.Automation
             {
                 bool isValid = false;
 
-                SignalGenerator generator = AdapterController.Instance.GetSignalGeneratorByNavItemID(this.navigatorItemID);
+                HilSignalGenerator generator = AdapterController.Instance.GetSignalGeneratorByNavItemID(this.navigatorItemID);
 
                 if (generator != null)
                 {

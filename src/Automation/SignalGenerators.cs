@@ -288,7 +288,7 @@ namespace torneTec.SignalEditor.ControlDeskAdapter.Automation
                     {
                         // Returns the first generator with this name; a missing name falls through
                         // to the exception below.
-                        if (sg.Name == (string)Index)
+                        if (((IXaSignalGenerator)sg).Name == (string)Index)
                             return sg;
                     }
                 }
