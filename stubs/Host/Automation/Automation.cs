@@ -1,5 +1,6 @@
 // Stand-in for the host program's automation helpers: the thread invoker, the automation scope flag and the dialog answer codes.
 using System;
+using System.Runtime.ExceptionServices;
 using System.Threading;
 
 namespace torneTec.Common.Automation
@@ -64,17 +65,27 @@ namespace torneTec.Common.Automation
             Run(() => method(arg1, arg2));
         }
 
-        /// <summary>Sends the action to the owning thread's context if needed and possible, else runs it here.</summary>
+        /// <summary>Sends the action to the owning thread's context if needed and possible, else runs it here; rethrows its exception unwrapped.</summary>
         private void Run(Action action)
         {
-            if (InvokeRequired && context != null)
-            {
-                context.Send(state => action(), null);
-            }
-            else
+            if (!InvokeRequired || context == null)
             {
                 action();
+                return;
             }
+            ExceptionDispatchInfo error = null;
+            context.Send(state =>
+            {
+                try
+                {
+                    action();
+                }
+                catch (Exception e)
+                {
+                    error = ExceptionDispatchInfo.Capture(e);
+                }
+            }, null);
+            error?.Throw();
         }
         #endregion
     }
