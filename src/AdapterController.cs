@@ -2450,7 +2450,7 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
           String newFilePath;
           String uniqueName;
           newFilePath = IOHelper.GetUniqueFileName( temPath,
-            Resources.NonLocalizable.Resources.DefaultSignalDescriptionSetFileName,
+            Path.GetFileNameWithoutExtension( Resources.NonLocalizable.Resources.DefaultSignalDescriptionSetFileName ),
             Resources.NonLocalizable.Resources.SignalEditorFileExtension,
             out uniqueName );
           // A new element outside the experiment is a signal description set stored at project
