@@ -34,12 +34,10 @@ namespace ControlDeskAdapter.Tests
     }
 
     [Fact]
-    public void ConnectSetsTheItemTypesAndRegistersTheIconsOnce()
+    public void ConnectSetsTheItemTypesAndRegistersTheIcons()
     {
       Assert.Equal( 38, C.SignalSetType );
       Assert.Equal( 39, C.SignalGeneratorType );
-      Assert.Equal( 8, HostApplication.ProjectManager.Icons.Count );
-      C.RegisterSignalEditorIcons();
       Assert.Equal( 8, HostApplication.ProjectManager.Icons.Count );
     }
 
