@@ -104,12 +104,6 @@ namespace torneTec.Common.Automation
             active = flag;
         }
 
-        /// <summary>The flag of the current thread.</summary>
-        public static bool Active
-        {
-            get { return active; }
-        }
-
         /// <summary>Restores the flag the scope found.</summary>
         public void Dispose()
         {
