@@ -4142,6 +4142,7 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
           // get processor name
           mpChildPlatformName = GetMPChildPlatformNameByProcessorName( platformName, 
             variablePath.Substring( 0, variablePath.IndexOf( "/" ) ) );
+          isMPChildSystem = true;
           IPlatformObject mp_platform = PlatformAccess.GetPlatform( platformName );
           if ( mp_platform != null )
           {

@@ -154,9 +154,9 @@ namespace ControlDeskAdapter.Tests
       Assert.False( data.GetPlatformInformation( NewName( "None" ), out type, out varDesc, out isMp ) );
 
       Assert.True( data.GetPlatformInformationByVariablePath( "Model/x", dev, out type, out varDesc, out isMp, out childName ) );
-      Assert.Equal( new Object[] { "PLATFORM_LABCAR_RT", dev + ".sdf", "" }, new Object[] { type, varDesc, childName } );
+      Assert.Equal( new Object[] { "PLATFORM_LABCAR_RT", dev + ".sdf", false, "" }, new Object[] { type, varDesc, isMp, childName } );
       Assert.True( data.GetPlatformInformationByVariablePath( child2 + "/Model/y", mp, out type, out varDesc, out isMp, out childName ) );
-      Assert.Equal( new Object[] { "POTTriCoreBoard", mp + ".sdf", child2 }, new Object[] { type, varDesc, childName } );
+      Assert.Equal( new Object[] { "POTTriCoreBoard", mp + ".sdf", true, child2 }, new Object[] { type, varDesc, isMp, childName } );
 
       Assert.True( data.IsPlatformMPChildSystem( child2, out parent ) );
       Assert.Equal( mp, parent );
