@@ -1317,7 +1317,7 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
           {
             Int32 firstIndex = nameWithInfo.LastIndexOf( "[" );
             // Strips the trailing bracket and everything up to the last opening bracket, e.g.
-            // "Gen.stz [Board1]" gives firstIndex 8 and a length of 16 - 8 - 2 = 6, so the result
+            // "Gen.sdf [Board1]" gives firstIndex 8 and a length of 16 - 8 - 2 = 6, so the result
             // is "Board1". This only works because UpdateNavigatorElementName and the EndMapping
             // handler write the display name as name + " [" + device + "]".
             device = nameWithInfo.Substring( firstIndex + 1, nameWithInfo.Length - firstIndex - 2 );
@@ -3157,8 +3157,8 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
                   if ( item.IsViewOpen )
                   {
                     // Only items whose view is open are persisted, each stored as the signal set
-                    // name plus the file extension. The counter increments only for written entries, so keys
-                    // stay contiguous for ReadProjectExperimentInformation.
+                    // name plus the file extension. The counter increments only for written
+                    // entries, so keys stay contiguous for ReadProjectExperimentInformation.
                     stream.WriteData( "File_" + counter.ToString(), item.Generator.SignalDescriptionSet.Name + Resources.NonLocalizable.Resources.SignalEditorFileExtension );
                     counter++;
                   }
