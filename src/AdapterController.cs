@@ -734,6 +734,7 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
     /// items son the project level should be disconnected</param>
     internal void DisconnectNavigatorItemEvents( Boolean experimentItems )
     {
+      List<IDSNavigatorItem> disconnectedItems = new List<IDSNavigatorItem>();
       foreach ( KeyValuePair<IDSNavigatorItem, NavigatorItemEventHandler> pair in navItemsConnectionPointDict )
       {
         if ( experimentItems )
@@ -741,6 +742,7 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
           if ( pair.Key.Type == 39 ) // signal generator
           {
             pair.Value.Disconnect();
+            disconnectedItems.Add( pair.Key );
           }
         }
         else
@@ -748,12 +750,14 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
           if ( pair.Key.Type == 38 ) // signal descr. set
           {
             pair.Value.Disconnect();
+            disconnectedItems.Add( pair.Key );
           }
         }
       }
-      // Every entry is cleared even though only one type is disconnected, so handlers of the other
-      // type lose their entry while still connected.
-      navItemsConnectionPointDict.Clear();
+      foreach ( IDSNavigatorItem item in disconnectedItems )
+      {
+        navItemsConnectionPointDict.Remove( item );
+      }
     }
 
     /// <summary>

@@ -71,6 +71,7 @@ namespace ControlDeskAdapter.Tests
     {
       String folder = Host.OpenProject();
       IDSNavigatorItem a = C.NewElementItem( Host.Folder( true ) ), b = C.NewElementItem( Host.Folder( true ) );
+      IDSNavigatorItem s = C.NewElementItem( Host.Folder( false ) );
       String[] names = { a.Name, b.Name };
       OpenView( a ).Settings.Add( "Note", "A3" );
       OpenView( b );
@@ -78,17 +79,25 @@ namespace ControlDeskAdapter.Tests
       Host.CloseProject();
       Assert.Contains( "A3", File.ReadAllText( FileOf( a ) ) );
       Assert.Equal( 0, a.Modified );
+      Assert.All( new[] { a, b, s }, i => Assert.Equal( 0, ( (NavigatorItem)i ).Events.Count ) );
 
+      // A later close with fewer open views records only those.
       Host.OpenProject( folder );
       List<IDSNavigatorItem> open = C.ReadSettings( true );
       Assert.Equal( names, open.Select( i => i.Name ) );
-      open.ForEach( i => OpenView( i ) );
+      OpenView( open[ 1 ] );
       Host.CloseProject();
-      File.Delete( FileOf( b ) );
+
+      Host.OpenProject( folder );
+      open = C.ReadSettings( true );
+      Assert.Equal( new[] { names[ 1 ] }, open.Select( i => i.Name ) );
+      OpenView( open[ 0 ] );
+      Host.CloseProject();
+      File.Delete( FileOf( open[ 0 ] ) );
 
       Host.OpenProject( folder );
       Int32 lines = MessageAdapter.Instance.Lines.Count;
-      Assert.Equal( new[] { names[ 0 ] }, C.ReadSettings( true ).Select( i => i.Name ) );
+      Assert.Empty( C.ReadSettings( true ) );
       Assert.Contains( MessageAdapter.Instance.Lines.Skip( lines ), l => l.Contains( "source file is missing" ) );
       Host.CloseProject();
     }

@@ -344,12 +344,8 @@ namespace ControlDeskAdapter.Tests
       Assert.Equal( new[] { false, true }, new[] { g, h }.Select( i => Ctl.IsSignalGeneratorInErrorState( i ) ) );
       Assert.Equal( SignalGeneratorState.None, Ctl.GetSignalGeneratorRTTState( h ) );
 
-      // A device counts as multiprocessor unless the experiment holds a processor item of its name.
-      IDSExperiment exp = HostApplication.ProjectManager.GetActiveProject().GetActiveExperiment();
-      IDSNavigatorItem processor = HostApplication.ProjectManager.NewItem();
-      processor.Type = 6;
-      processor.Name = "B9Board";
-      exp.AddItem( processor, exp.GetRootItem( "experiment", "" ) );
+      // A device counts as multiprocessor unless the experiment holds a processor item of its name;
+      // the host lists each plain top-level platform as one.
       Assert.Equal( new[] { false, true, false }, new[] { g, h, k }.Select( i => Ctl.HasItemMPMapping( i ) ) );
       DropPlatforms( "B9" );
       Host.CloseProject();

@@ -30,9 +30,12 @@ namespace ControlDeskAdapter.Tests
       Assert.Equal( 0, HostApplication.ProjectManager.Events.Count );
       Assert.Equal( 0, HostApplication.GlobalState.Sinks.Count );
 
-      // The host loads the add-in again; the view library keeps its adapter.
+      // The host loads the add-in again; the view library keeps the adapter's services.
       Host.AddIn.Connect();
-      ViewController.Instance.Adapter = adapter;
+      String result;
+      Assert.Same( adapter, ViewController.Instance.Adapter );
+      Assert.True( ViewController.Instance.Adapter.Data.ReplaceVariableMacros( null, "no macros", out result ) );
+      Assert.Equal( "no macros", result );
     }
   }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the host program's local experiment settings: a section tree of key/value data kept per experiment folder for the life of the host.
+// Stand-in for the host program's local experiment settings: a section tree of key/value data kept per experiment folder for the life of the host, written anew at each close.
 using System.Collections.Generic;
 using torneTec.Common.Serialization;
 using torneTec.ProjectExperimentInternalLib5;
@@ -92,6 +92,12 @@ namespace torneTec.Common.InterfaceDefinitions
     {
         private static readonly Dictionary<string, SettingsStream.Section> store = new Dictionary<string, SettingsStream.Section>();
         private readonly IDSProjectManager manager;
+
+        /// <summary>Starts the settings of an experiment folder empty, before the components write them on closing.</summary>
+        internal static void Clear(string folder)
+        {
+            store[folder] = new SettingsStream.Section();
+        }
 
         /// <summary>Creates the settings that follow the active experiment of a project manager.</summary>
         public LocalExperimentSettings(IDSProjectManager manager)

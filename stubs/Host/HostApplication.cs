@@ -42,13 +42,13 @@ namespace torneTec.ProjectExperimentInternalLib5
         public static void Start()
         {
             ServiceProviderClass.Clear();
-            ProjectManager = new ProjectManager();
+            Platforms = new torneTec.InterfaceDefinitions.PlatformManagement.PlatformAccess();
+            ProjectManager = new ProjectManager(Platforms);
             GlobalState = new GlobalStateManagerClass();
             Settings = new LocalExperimentSettings(ProjectManager);
             FeatureManager = new torneTec.Common.FeatureManager.FeatureManager();
             HelpManager = new torneTec.Common.HelpAccess.HelpManager();
             PropertyGrid = new torneTec.Visualization.PropertyGrid.PropertyGrid();
-            Platforms = new torneTec.InterfaceDefinitions.PlatformManagement.PlatformAccess();
             Variables = new torneTec.Common.VariableAccessLib.VariableAccessManager();
             VariableServices = new torneTec.Common.VariableServicesInterfaces.VariableServicesManager();
             ConnectionNotifier = new torneTec.Common.ConnectionModificationNotifier();

@@ -1,10 +1,11 @@
-// Stand-in for the host program's project manager: project folder, experiment sub-folder, navigator tree rebuilt from disk, connection-point events.
+// Stand-in for the host program's project manager: project folder, experiment sub-folder, navigator tree rebuilt from disk and the experiment's platforms, connection-point events.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices.ComTypes;
+using torneTec.InterfaceDefinitions.PlatformManagement;
 using torneTec.ProjectExperimentInternalLib5.DS2XTypes;
 
 namespace torneTec.ProjectExperimentInternalLib5
@@ -308,7 +309,15 @@ namespace torneTec.ProjectExperimentInternalLib5
     public class ProjectManager : ConnectionPointContainer<IDSProjectManagerEvents>, IDSProjectManager3
     {
         private readonly Dictionary<int, int> defaultIcons = new Dictionary<int, int>();
+        private readonly PlatformAccess platforms;
         private Project project;
+
+        /// <summary>Creates the manager; the experiment's navigator shows the platforms of the host side.</summary>
+        public ProjectManager(PlatformAccess platforms)
+        {
+            this.platforms = platforms;
+            platforms.PlatformAdded += ShowPlatform;
+        }
 
         /// <summary>Gets the added icon handles; the index is the icon index.</summary>
         public List<int> Icons { get; } = new List<int>();
@@ -348,7 +357,7 @@ namespace torneTec.ProjectExperimentInternalLib5
 
         #region host side
 
-        /// <summary>Opens the project folder and its experiment sub-folder (created if missing), builds the tree from disk and raises the open events.</summary>
+        /// <summary>Opens the project folder and its experiment sub-folder (created if missing), builds the tree from disk and the platforms and raises the open events.</summary>
         public void OpenProject(string projectFolder, string experimentName)
         {
             string folder = Path.GetFullPath(projectFolder);
@@ -356,14 +365,16 @@ namespace torneTec.ProjectExperimentInternalLib5
             project = new Project(folder) { Experiment = new Experiment(Path.Combine(folder, experimentName)) };
             project.Load("SignalDescriptions", (int)ns_TreeState.SoftwareSignalDescription, defaultIcons);
             project.Experiment.Load("SignalGenerators", (int)ns_TreeState.SoftwareSignalGenerator, defaultIcons);
+            platforms.Platforms.ForEach(ShowPlatform);
             Raise(s => s.ProjectUpdated(project, UpdateReason.MDSDU_OPEN));
             Raise(s => s.ExperimentUpdated(project.Experiment, UpdateReason.MDSDU_OPEN));
         }
 
-        /// <summary>Raises the close events of the experiment, then of the project, and drops the tree.</summary>
+        /// <summary>Starts the experiment's settings empty, raises the close events of the experiment, then of the project, and drops the tree.</summary>
         public void CloseProject()
         {
             Experiment experiment = project.Experiment;
+            torneTec.Common.InterfaceDefinitions.LocalExperimentSettings.Clear(experiment.WorkingRoot);
             Raise(s => s.ExperimentUpdating(experiment, UpdateReason.MDSDU_CLOSING));
             Raise(s => s.ExperimentUpdating(experiment, UpdateReason.MDSDU_CLOSE));
             Raise(s => s.ExperimentUpdated(experiment, UpdateReason.MDSDU_CLOSE));
@@ -380,6 +391,15 @@ namespace torneTec.ProjectExperimentInternalLib5
             foreach (IDSNavigatorItemEvents sink in ((NavigatorItem)item).Events.Sinks)
             {
                 sink.ItemSelected(item, 1);
+            }
+        }
+
+        /// <summary>Lists a platform that is not a multiprocessor one as a processor item (type 6) of the open experiment.</summary>
+        private void ShowPlatform(Platform platform)
+        {
+            if (project?.Experiment != null && !(platform is MultiprocessorPlatform))
+            {
+                project.Experiment.Root.Add(new NavigatorItem { Type = 6, Name = platform.PoExperimentName, DisplayName = platform.PoExperimentName });
             }
         }
 

@@ -194,10 +194,9 @@ namespace torneTec.SignalEditor.ViewLibrary
             Console.WriteLine("ViewController: mappings updated");
         }
 
-        /// <summary>Drops the adapter, the active view and the helper's subscribers.</summary>
+        /// <summary>Drops the active view and the helper's subscribers; the adapter stays, as the controller hands it over only once.</summary>
         public void ShutDown()
         {
-            Adapter = null;
             ActiveView = null;
             STAHelper.Instance.ShutDown();
         }

@@ -1,4 +1,5 @@
 // Stand-in for the host program's platform management: the platforms of the experiment that the host side adds.
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using torneTec.InterfaceDefinitions.PlatformManagement.PlatformInterfaces;
@@ -67,6 +68,9 @@ namespace torneTec.InterfaceDefinitions.PlatformManagement
         /// <summary>The top-level platforms.</summary>
         public List<Platform> Platforms { get; } = new List<Platform>();
 
+        /// <summary>Raised with each top-level platform the host side adds.</summary>
+        public event Action<Platform> PlatformAdded;
+
         /// <summary>Adds a top-level platform (a multiprocessor one when asked).</summary>
         public Platform AddPlatform(string name, PlatformType type, bool multiprocessor = false)
         {
@@ -74,6 +78,7 @@ namespace torneTec.InterfaceDefinitions.PlatformManagement
             platform.PoName = platform.PoExperimentName = name;
             platform.ProvidedPlatformType = type;
             Platforms.Add(platform);
+            PlatformAdded?.Invoke(platform);
             return platform;
         }
 
