@@ -1581,9 +1581,9 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
             Errors.E_MISSING_SIGNALSET_FILE, elementItem.Name ), "1056" );
           return null;
         }
-        // Equality with ReadOnly matches only files where no other attribute is set. The read-only
-        // note is only a message; loading continues.
-        if ( file.Attributes == FileAttributes.ReadOnly )
+        // Tests the read-only bit with a mask, so a file with further attributes is still detected.
+        // The read-only note is only a message; loading continues.
+        if ( ( file.Attributes & FileAttributes.ReadOnly ) == FileAttributes.ReadOnly )
         {
           MessageAdapter.Instance.SendInternalError( 
             String.Format( Errors.OPENSIGNALSET_READONLY, elementItem.Name )
@@ -2053,8 +2053,9 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
         }
         else
         {
-          // When loading fails, the item that was just added is removed again so no broken entry
-          // remains in the tree.
+          // When loading fails, the item that was just added is disconnected and removed again so
+          // no broken entry remains in the tree.
+          DisconnectNavigatorItemEvent( newItem );
           if ( IsExperimentChild( folderItem ) )
           {
             this.ActiveExperiment.RemoveItem( newItem );
@@ -2193,11 +2194,10 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
                 filename += System.IO.Path.DirectorySeparatorChar;
                 filename += targetItem.Name;
                 List<String> messages = null;
-                // A failed save leaves the modified flag set and still returns true. Only
-                // exceptions produce false.
+                // A failed save leaves the modified flag set and returns false.
                 if ( !stimulusAccess.SaveSignalDescriptionSet( item.SignalSet, filename, ref messages ) )
                 {
-                  break;
+                  return false;
                 }
                 targetItem.Modified = 0;
                 if ( OnNavigatorItemModifyChanged != null )
@@ -2220,7 +2220,7 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
                 List<String> messages = null;
                 if ( !stimulusAccess.SaveSignalGenerator( item.Generator, filename, ref messages ) )
                 {
-                  break;
+                  return false;
                 }
                 targetItem.Modified = 0;
                 if ( OnNavigatorItemModifyChanged != null )
@@ -2803,11 +2803,12 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
                   }
                   else
                   {
-                    // Only the input file value is appended. The device name and load type
-                    // parameters are passed as their descriptions alone.
+                    // The input file and device name values are appended. The load type
+                    // parameter is passed as its description alone.
                     String args = RTTController.Instance.GetParameterDescription( RTTController.RttToolParameter.InputFileName );
                     args += " \"" + outputFileName + "\"";
                     args += " " + RTTController.Instance.GetParameterDescription( RTTController.RttToolParameter.DeviceName );
+                    args += " \"" + device + "\"";
                     args += " " + RTTController.Instance.GetParameterDescription( RTTController.RttToolParameter.LoadType );
 
                     if ( RTTController.Instance.CallRttTool( RTTController.RttTool.PythonTool, args, ref bcgFile ) )
@@ -3066,7 +3067,7 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
           throw new Exception( Errors.E_RTT_INSTALLATION_INCORRECT );
         }
 
-        if ( GlobalState != AdapterStates.Offline )
+        if ( GlobalState != AdapterStates.Online )
         {
           throw new Exception( Errors.E_ONLINE_STATE_NEEDED );
         }
@@ -3483,9 +3484,9 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
           throw new Exception( Errors.E_RTT_INSTALLATION_INCORRECT );
         }
 
-        // Automation commands require the adapter state to be Offline. Any other global state is
+        // Automation commands require the adapter state to be Online. Any other global state is
         // rejected with the online-state error.
-        if ( GlobalState != AdapterStates.Offline )
+        if ( GlobalState != AdapterStates.Online )
         {
           throw new Exception( Errors.E_ONLINE_STATE_NEEDED );
         }
@@ -3511,7 +3512,7 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
           throw new Exception( Errors.E_RTT_INSTALLATION_INCORRECT );
         }
 
-        if ( GlobalState != AdapterStates.Offline )
+        if ( GlobalState != AdapterStates.Online )
         {
           throw new Exception( Errors.E_ONLINE_STATE_NEEDED );
         }
@@ -3529,7 +3530,7 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
           throw new Exception( Errors.E_RTT_INSTALLATION_INCORRECT );
         }
 
-        if ( GlobalState != AdapterStates.Offline )
+        if ( GlobalState != AdapterStates.Online )
         {
           throw new Exception( Errors.E_ONLINE_STATE_NEEDED );
         }
@@ -3548,7 +3549,7 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
           throw new Exception( Errors.E_RTT_INSTALLATION_INCORRECT );
         }
 
-        if ( GlobalState != AdapterStates.Offline )
+        if ( GlobalState != AdapterStates.Online )
         {
           throw new Exception( Errors.E_ONLINE_STATE_NEEDED );
         }
@@ -4147,7 +4148,7 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
           mpChildPlatformName = GetMPChildPlatformNameByProcessorName( platformName, 
             variablePath.Substring( 0, variablePath.IndexOf( "/" ) ) );
           isMPChildSystem = true;
-          IPlatformObject mp_platform = PlatformAccess.GetPlatform( platformName );
+          IPlatformObject mp_platform = PlatformAccess.GetPlatform( mpChildPlatformName );
           if ( mp_platform != null )
           {
             platformType = mp_platform.ProvidedPlatformType.ToString();

@@ -97,6 +97,7 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
                             //Ending Connection Modification
                             this.connectionNotify.EndConnectionModification(torneTec.Common.ConnectionModificationType.ConnectionModificationTypePeriodicalSignalVariableAccess);
                         }
+                        modificationStart = false;
                         // Waits at most 200 x 10 ms, about 2 seconds, for the value to arrive; if
                         // it never does, the result below stays null.
                         for (int i = 0; adapter.ComputationFinished == false && i < 200; i++)
@@ -119,16 +120,16 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
             catch (Exception ex)
             {
                 MessageAdapter.Instance.SendInternalError("1100", ex.ToString());
-                // The flag is set right after Start, so End is only repeated when Start was
-                // reached.
-                if (modificationStart)
+                // The flag is set right after Start and cleared after the normal End, so End is
+                // only repeated when Start was reached and the normal End was not.
+                if (modificationStart || adapter != null)
                 {
                     if (adapter != null)
                     {
                         adapter.Destroy();
                     }
                     adapter = null;
-                    if (this.connectionNotify != null)
+                    if (modificationStart && this.connectionNotify != null)
                     {    //Ending Connection Modification
                         this.connectionNotify.EndConnectionModification(torneTec.Common.ConnectionModificationType.ConnectionModificationTypePeriodicalSignalVariableAccess);
                     }
@@ -378,6 +379,7 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
                     catch (Exception ex)
                     {
                         MessageAdapter.Instance.SendInternalError("1101", ex.ToString());
+                        return false;
                     }
                 }
                 else

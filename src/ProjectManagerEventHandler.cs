@@ -52,9 +52,9 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
                 }
                 catch (Exception e)
                 {
-                    // The error is only logged; if lookup failed, icp stays null and the Advise
-                    // below throws.
+                    // The error is logged and the connection fails.
                     MessageAdapter.Instance.SendInternalError("1111", e.ToString());
+                    return false;
                 }
 
                 // The cookie from Advise is needed later by Disconnect to Unadvise.

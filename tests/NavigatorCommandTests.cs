@@ -268,7 +268,12 @@ namespace ControlDeskAdapter.Tests
       Assert.True( Ctl.IsReadyForGenerate( g ) );
 
       String dir = Path.Combine( g.StoragePath, "NewSignalGenerator" );
+      TextWriter console = Console.Out;
+      StringWriter rttTool = new StringWriter();
+      Console.SetOut( rttTool );
       String bcg = Ctl.Generate( g );
+      Console.SetOut( console );
+      Assert.Contains( "--device \"Dev\"", rttTool.ToString() );
       Assert.Equal( Path.Combine( dir, "NewSignalGenerator.bcg" ), bcg );
       Assert.True( File.Exists( bcg ) );
       Assert.True( File.Exists( Path.Combine( dir, "NewSignalGenerator.py" ) ) );

@@ -156,7 +156,7 @@ namespace ControlDeskAdapter.Tests
       Assert.True( data.GetPlatformInformationByVariablePath( "Model/x", dev, out type, out varDesc, out isMp, out childName ) );
       Assert.Equal( new Object[] { "PLATFORM_LABCAR_RT", dev + ".sdf", false, "" }, new Object[] { type, varDesc, isMp, childName } );
       Assert.True( data.GetPlatformInformationByVariablePath( child2 + "/Model/y", mp, out type, out varDesc, out isMp, out childName ) );
-      Assert.Equal( new Object[] { "POTTriCoreBoard", mp + ".sdf", true, child2 }, new Object[] { type, varDesc, isMp, childName } );
+      Assert.Equal( new Object[] { "PLATFORM_RAPID_PROTOTYPING", child2 + ".sdf", true, child2 }, new Object[] { type, varDesc, isMp, childName } );
 
       Assert.True( data.IsPlatformMPChildSystem( child2, out parent ) );
       Assert.Equal( mp, parent );
