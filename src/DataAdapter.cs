@@ -390,10 +390,10 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
             }
 
             //Getting the Platform Type using the deviceName
-            torneTec.InterfaceDefinitions.PlatformManagement.IExperimentPlatformAccess druneService = AdapterController.Instance.GetService<torneTec.InterfaceDefinitions.PlatformManagement.IExperimentPlatformAccess>();
-            if (druneService != null)
+            torneTec.InterfaceDefinitions.PlatformManagement.IExperimentPlatformAccess platformAccess = AdapterController.Instance.GetService<torneTec.InterfaceDefinitions.PlatformManagement.IExperimentPlatformAccess>();
+            if (platformAccess != null)
             {
-                torneTec.InterfaceDefinitions.PlatformManagement.IPlatformObject prov = druneService.GetPlatform(deviceName);
+                torneTec.InterfaceDefinitions.PlatformManagement.IPlatformObject prov = platformAccess.GetPlatform(deviceName);
                 if (prov != null)
                 {
                     platformType = prov.ProvidedPlatformType.ToString();

@@ -7,7 +7,7 @@ using HILAPI.torneTec.MAPort.Stimulus;
 namespace torneTec.SignalEditor.ControlDeskAdapter
 {
     /// <summary>
-    /// This class represents event handling for the gloabl state manager.
+    /// This class represents event handling for the global state manager.
     /// </summary>
     public class GlobalStateManagerEventHandler : IGlobalStateDataSink
     {

@@ -25,18 +25,17 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
             IConnectionPointContainer icpContainer = item as IConnectionPointContainer;
             if (icpContainer != null)
             {
-                Guid _DeSkTopEvents_GUID = typeof(IDSNavigatorItemEvents).GUID;
+                Guid navigatorItemEventsGuid = typeof(IDSNavigatorItemEvents).GUID;
                 try
                 {
                     IEnumConnectionPoints epoints;
                     icpContainer.EnumConnectionPoints(out epoints);
-                    icpContainer.FindConnectionPoint(ref _DeSkTopEvents_GUID, out icp);
+                    icpContainer.FindConnectionPoint(ref navigatorItemEventsGuid, out icp);
 
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     // A failed lookup is ignored and icp stays null, so no subscription is made.
-                    string s = ex.Message;
                 }
                 if (icp != null)
                 {

@@ -43,10 +43,10 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
 
                 try
                 {
-                    IEnumConnectionPoints eumcp;
+                    IEnumConnectionPoints enumPoints;
 
                     // The enumerator is fetched but never used.
-                    icpc.EnumConnectionPoints(out eumcp);
+                    icpc.EnumConnectionPoints(out enumPoints);
 
                     icpc.FindConnectionPoint(ref ProjectManagerEventGuid, out icp);
                 }

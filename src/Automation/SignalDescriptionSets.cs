@@ -131,7 +131,7 @@ namespace torneTec.SignalEditor.ControlDeskAdapter.Automation
                 // cases are reported under code 1533.
                 if (Index.GetType() == typeof(int))
                 {
-                    return ((internalList[((int)(Index))]));
+                    return internalList[(int)Index];
                 }
                 else if (Index.GetType() == typeof(string))
                 {
