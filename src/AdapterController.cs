@@ -411,8 +411,7 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
           serviceProvider = new torneTec.Common.ServiceProvider.ServiceProviderClass();
         }
         ISpServiceProvider provider = (ISpServiceProvider)serviceProvider;
-        // Returns the first service assignable to T. The provider is recreated lazily because
-        // CleanUpConnections clears it.
+        // Returns the first service assignable to T.
         for ( int i = 0; i < provider.Services.Count && service == null; i++ )
         {
           ISpService spService = provider.Services.Item( i );
@@ -697,14 +696,14 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
     /// <param name="itemToSelect"></param>
     internal void SelectNavItemInPropGrid( IDSNavigatorItem itemToSelect )
     {
-      // Types are compared as literals here: 38 is a signal description set and 39 a generator,
-      // with no check against the configured type fields.
-      if ( itemToSelect.Type == 38 ) // signal descr. set
+      // Types are compared with the host's fixed tree states for sets and generators,
+      // not with the configured type fields.
+      if ( itemToSelect.Type == (Int32)ns_TreeState.SoftwareSignalDescription )
       {
         IDSSignalDescriptionSet sigDescSet = FindSignalSetForNavItem( itemToSelect, false ) as IDSSignalDescriptionSet;
         CurrentContext.Instance.SelectSignalDescriptionSet( sigDescSet );
       }
-      else if ( itemToSelect.Type == 39 ) // signal generator
+      else if ( itemToSelect.Type == (Int32)ns_TreeState.SoftwareSignalGenerator )
       {
         SignalGenerator sigGen = FindSignalGenForNavItem( itemToSelect, false ) as SignalGenerator;        
         GenerateDeviceInfo( sigGen );
@@ -739,7 +738,7 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
       {
         if ( experimentItems )
         {
-          if ( pair.Key.Type == 39 ) // signal generator
+          if ( pair.Key.Type == (Int32)ns_TreeState.SoftwareSignalGenerator )
           {
             pair.Value.Disconnect();
             disconnectedItems.Add( pair.Key );
@@ -747,7 +746,7 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
         }
         else
         {
-          if ( pair.Key.Type == 38 ) // signal descr. set
+          if ( pair.Key.Type == (Int32)ns_TreeState.SoftwareSignalDescription )
           {
             pair.Value.Disconnect();
             disconnectedItems.Add( pair.Key );
@@ -766,10 +765,10 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
     /// <param name="itemToDisconnect"></param>
     internal void DisconnectNavigatorItemEvent( IDSNavigatorItem itemToDisconnect )
     {
-      NavigatorItemEventHandler temp = null;
-      if ( navItemsConnectionPointDict.TryGetValue( itemToDisconnect, out temp ) )
+      NavigatorItemEventHandler handler = null;
+      if ( navItemsConnectionPointDict.TryGetValue( itemToDisconnect, out handler ) )
       {
-        temp.Disconnect();
+        handler.Disconnect();
         navItemsConnectionPointDict.Remove( itemToDisconnect );
       }
     }
@@ -1248,8 +1247,8 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
     {
       try
       {
-        String itemID = "Location";
-        String tipText = itemID + ": " +
+        String locationLabel = "Location";
+        String tipText = locationLabel + ": " +
           signalGenItem.StoragePath + System.IO.Path.DirectorySeparatorChar + signalGenItem.Name;
         // An empty state leaves only the location line in the tooltip.
         if ( state != String.Empty )
@@ -1319,12 +1318,12 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
           String nameWithInfo = signalGenItem.DisplayName;
           if ( nameWithInfo.EndsWith( "]" ) )
           {
-            Int32 firstIndex = nameWithInfo.LastIndexOf( "[" );
+            Int32 bracketIndex = nameWithInfo.LastIndexOf( "[" );
             // Strips the trailing bracket and everything up to the last opening bracket, e.g.
-            // "Gen.sdf [Board1]" gives firstIndex 8 and a length of 16 - 8 - 2 = 6, so the result
+            // "Gen.sdf [Board1]" gives bracketIndex 8 and a length of 16 - 8 - 2 = 6, so the result
             // is "Board1". This only works because UpdateNavigatorElementName and the EndMapping
             // handler write the display name as name + " [" + device + "]".
-            device = nameWithInfo.Substring( firstIndex + 1, nameWithInfo.Length - firstIndex - 2 );
+            device = nameWithInfo.Substring( bracketIndex + 1, nameWithInfo.Length - bracketIndex - 2 );
           }
 
           if ( device != String.Empty )
@@ -1693,7 +1692,7 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
             if ( signalGenerator != null )
             {
               SignalGeneratorItem newItem = new SignalGeneratorItem( 
-                ( (IDSNavigatorItem3)elementItem ).UniqueID, signalGenerator );
+                uniqueId, signalGenerator );
               loadedSignalGeneratorItemList.Add( newItem );
               UpdateNavigatorElementName( elementItem );
               return signalGenerator;
@@ -1792,15 +1791,15 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
     /// <summary>
     /// Finds the navigator item for a given signal set object.
     /// </summary>
-    /// <param name="signalGen">the signal description set</param>
+    /// <param name="signalSet">the signal description set</param>
     /// <returns>the navigator item</returns>
-    private IDSNavigatorItem FindNavItemForSignalSet( ISignalDescriptionSet signalGen )
+    private IDSNavigatorItem FindNavItemForSignalSet( ISignalDescriptionSet signalSet )
     {
       try
       {
         foreach ( SignalSetItem item in loadedSignalSetItemList )
         {
-          if ( item.SignalSet == signalGen )
+          if ( item.SignalSet == signalSet )
           {
             return FindNavItemByID( item.ItemID, false );
           }
@@ -1936,11 +1935,11 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
     public Boolean ImportElementItems( IDSNavigatorItem folderItem, String[] fileNames, Boolean internalImport )
     {
       Boolean ret = false;
-      String temp = "";
+      String importedName = "";
       foreach ( String filename in fileNames )
       {
         // Stops at the first failure. An empty array returns false.
-        ret = ImportElementItem( folderItem, filename, internalImport, out temp );
+        ret = ImportElementItem( folderItem, filename, internalImport, out importedName );
         if ( !ret )
         {
           break;
@@ -1981,7 +1980,8 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
         String newFileName = sourceFileName;
 
         Boolean fileExists = false;
-        IDSNavigatorItems items = ( (IDSNavigatorItem4)folderItem ).GetItems( folderItem, 0x10000000, 0 );
+        IDSNavigatorItems items = ( (IDSNavigatorItem4)folderItem ).GetItems( folderItem, 0x10000000,
+          (Int32)torneTec.ProjectExperimentInternalLib5.DS2XTypes.GetIconModeEnum.DS2X_GIM_NONE );
         foreach ( IDSNavigatorItem item in items )
         {
           if ( item.Name == Path.GetFileName( sourceFileName ) )
@@ -2032,11 +2032,11 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
             // experiment they came from.
             for ( int i = 0; i < sigSet.Count; i++ ) // reset mapping since it does not matter
             {
-              IDSSignalDescription sigSet2 = sigSet.GetByIndex( i ) as IDSSignalDescription;
-              if ( sigSet2 != null )
+              IDSSignalDescription sigDesc = sigSet.GetByIndex( i ) as IDSSignalDescription;
+              if ( sigDesc != null )
               {
-                sigSet2.MappedVariableID = String.Empty;
-                sigSet2.MappedVariable = null;
+                sigDesc.MappedVariableID = String.Empty;
+                sigDesc.MappedVariable = null;
               }
             }
           }
@@ -2261,27 +2261,27 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
         newFileName += Resources.NonLocalizable.Resources.SignalEditorFileExtension;
       }
 
-      String oldFilename = targetItem.StoragePath;
-      oldFilename += System.IO.Path.DirectorySeparatorChar;
-      oldFilename += targetItem.Name;
+      String oldFilePath = targetItem.StoragePath;
+      oldFilePath += System.IO.Path.DirectorySeparatorChar;
+      oldFilePath += targetItem.Name;
 
-      String newFilename = targetItem.StoragePath;
-      newFilename += System.IO.Path.DirectorySeparatorChar;
-      newFilename += newFileName;
+      String newFilePath = targetItem.StoragePath;
+      newFilePath += System.IO.Path.DirectorySeparatorChar;
+      newFilePath += newFileName;
 
       try
       {
-        System.IO.File.Move( oldFilename, newFilename );
+        System.IO.File.Move( oldFilePath, newFilePath );
 
         // Name holds the full path while DisplayName holds only the file name. The other path
         // builders join StoragePath and Name, so this must match them.
-        targetItem.Name = newFilename; // access file name
+        targetItem.Name = newFilePath; // access file name
         targetItem.DisplayName = newFileName;
 
         // delete python file folder
-        String baseDirectory = System.IO.Path.GetDirectoryName( oldFilename );
+        String baseDirectory = System.IO.Path.GetDirectoryName( oldFilePath );
         String stzTempDir = baseDirectory + System.IO.Path.DirectorySeparatorChar +
-          System.IO.Path.GetFileNameWithoutExtension( oldFilename );
+          System.IO.Path.GetFileNameWithoutExtension( oldFilePath );
         if ( Directory.Exists( stzTempDir ) )
         {
           Directory.Delete( stzTempDir, true );
@@ -2444,16 +2444,16 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
     {
       try
       {
-        String temPath = targetItem.StoragePath;
-        temPath += System.IO.Path.DirectorySeparatorChar;
-        temPath += targetItem.Name;
+        String folderPath = targetItem.StoragePath;
+        folderPath += System.IO.Path.DirectorySeparatorChar;
+        folderPath += targetItem.Name;
         if ( !IsExperimentChild( targetItem ) )
         {
           // Unique name under <storage>\<target name>. The file is saved before the navigator item
           // exists, so a failed save leaves no item behind.
           String newFilePath;
           String uniqueName;
-          newFilePath = IOHelper.GetUniqueFileName( temPath,
+          newFilePath = IOHelper.GetUniqueFileName( folderPath,
             Path.GetFileNameWithoutExtension( Resources.NonLocalizable.Resources.DefaultSignalDescriptionSetFileName ),
             Resources.NonLocalizable.Resources.SignalEditorFileExtension,
             out uniqueName );
@@ -2482,7 +2482,7 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
         {
           String newFilePath;
           String uniqueName;
-          newFilePath = IOHelper.GetUniqueFileName( temPath,
+          newFilePath = IOHelper.GetUniqueFileName( folderPath,
             Resources.NonLocalizable.Resources.DefaultSignalGeneratorName,
             Resources.NonLocalizable.Resources.SignalEditorFileExtension,
             out uniqueName );
@@ -2950,10 +2950,10 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
           String[] mpDeviceIDs = new String[ sigGen.AvailableDevices.Length ];
           for ( int i = 0; i < mpDeviceIDs.Length; i++ )
           {
-            String temp;
-            if ( this.GetDeviceID( sigGen.AvailableDevices[ i ], out temp ) )
+            String childDeviceID;
+            if ( this.GetDeviceID( sigGen.AvailableDevices[ i ], out childDeviceID ) )
             {
-              mpDeviceIDs[ i ] = temp;
+              mpDeviceIDs[ i ] = childDeviceID;
             }
           }
           sigGen.MPDeviceIDs = mpDeviceIDs;
@@ -3383,12 +3383,12 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
     /// <returns></returns>
     private Boolean IsMPItem( String deviceName )
     {
-      IDSNavigatorItem searchTemplateItem = CreateNavigatorItem();
+      IDSNavigatorItem filterItem = CreateNavigatorItem();
       // Searches the experiment for an item of type 6 with the device name.
-      searchTemplateItem.Type = 6;// Microprocessor
-      searchTemplateItem.Name = deviceName;// device name
+      filterItem.Type = 6;// Microprocessor
+      filterItem.Name = deviceName;// device name
       IDSNavigatorItem newItem = null;
-      newItem = ActiveExperiment.GetItem( searchTemplateItem
+      newItem = ActiveExperiment.GetItem( filterItem
         , (Int32)torneTec.ProjectExperimentInternalLib5.DS2XTypes.FilterConditionsEnum.DS2X_FC_DS2_SEARCH_NAME
         | (Int32)torneTec.ProjectExperimentInternalLib5.DS2XTypes.FilterConditionsEnum.DS2X_FC_DS2_SEARCH_TYPE
         , (Int32)torneTec.ProjectExperimentInternalLib5.DS2XTypes.GetIconModeEnum.DS2X_GIM_NONE );
@@ -3449,7 +3449,7 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
 
     internal List<Int32> GetSignalDescriptionSetsFromCurrentExperiment()
     {
-      List<Int32> sigGens = new List<int>();
+      List<Int32> sigSetIDs = new List<int>();
       if ( ActiveProject != null )
       {
         IDSNavigatorItem4 container = ActiveProject.GetRootItem( "SignalEditor", String.Empty ) as IDSNavigatorItem4;
@@ -3457,20 +3457,20 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
         {
           IDSNavigatorItem filterItem = CreateNavigatorItem();
           filterItem.Type = signalSetType;
-          IDSNavigatorItems sigGenItems = container.GetItems( filterItem,
+          IDSNavigatorItems sigSetItems = container.GetItems( filterItem,
             (Int32)torneTec.ProjectExperimentInternalLib5.DS2XTypes.FilterConditionsEnum.DS2X_FC_DS2_SEARCH_TYPE,
             (Int32)torneTec.ProjectExperimentInternalLib5.DS2XTypes.GetIconModeEnum.DS2X_GIM_NONE );
 
-          if ( sigGenItems != null && sigGenItems.Count > 0 )
+          if ( sigSetItems != null && sigSetItems.Count > 0 )
           {
-            foreach ( IDSNavigatorItem3 item in sigGenItems )
+            foreach ( IDSNavigatorItem3 item in sigSetItems )
             {
-              sigGens.Add( item.UniqueID );
+              sigSetIDs.Add( item.UniqueID );
             }
           }
         }
       }
-      return sigGens;
+      return sigSetIDs;
     }
     #endregion
 
@@ -3763,28 +3763,28 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
       Object variableObject = null;
 
       String variableId = null;
-      String device;
+      String variableName;
       String projectPath = null;
       String orgDevice = null;
       String orgVarDesc = null;
       newSymbolName = symbolName;
 
       // search match, variableObj can be string.empty!
-      Boolean newMapping = true;
-      // An empty or null variable object means the symbol is being unmapped. newMapping stays
+      Boolean removeMapping = true;
+      // An empty or null variable object means the symbol is being unmapped. removeMapping stays
       // true, and only the previous pair is removed.
       if ( variableObj != null && (String)variableObj != String.Empty )
       {
         ret = this.services.DataAdapter.GetRequiredInfoFromVariableObj( variableObj, out variableObject, out variableId,
-          out device, out projectPath, out orgDevice, out orgVarDesc );
-        newMapping = false;
+          out variableName, out projectPath, out orgDevice, out orgVarDesc );
+        removeMapping = false;
       }
 
       // VarDesc check
       String providedVarDesc = hilapiGenerator.Settings.GetByName( CommonResources.IDS_Mapping_Option_VarDesc );
       String providedDevice = hilapiGenerator.Settings.GetByName( CommonResources.IDS_Mapping_Option_Device );
       Boolean oldMapping = false;
-      if ( !newMapping && !String.IsNullOrEmpty( providedVarDesc ) )
+      if ( !removeMapping && !String.IsNullOrEmpty( providedVarDesc ) )
       {
         // A mapping to a variable from a different variable description is refused once the
         // generator already has one. A matching description sets oldMapping so the device settings
@@ -3811,7 +3811,7 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
         services.Data.UpdateSignalNameByVariableMacros( item );// update name depending on macros
         // The symbol name can change through variable macros. The mapping entry and the out
         // parameter use the updated name.
-        symbolName = ( (ISignalDescription)item ).Name;
+        symbolName = item.Name;
       }
       if ( !String.IsNullOrEmpty( projectPath ) )
       {
@@ -3819,7 +3819,7 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
       }
       
       // update device info
-      if ( !oldMapping && !newMapping )
+      if ( !oldMapping && !removeMapping )
       {
         hilapiGenerator.Settings.Add( CommonResources.IDS_Mapping_Option_Device, orgDevice );
         hilapiGenerator.Settings.Add( CommonResources.IDS_Mapping_Option_VarDesc, orgVarDesc );
@@ -4044,7 +4044,7 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
         // An assignment counts as invalid when its path, resolved against the target platform,
         // yields no variable object.
         variableID = this.GetVariableIDFromPath( mapping.Value, targetPlatformName );
-        if ( ( this.services.DataAdapter.GetVariableObjectByID( variableID ) == null ) )
+        if ( this.services.DataAdapter.GetVariableObjectByID( variableID ) == null )
         {
           invalids.Add( mapping.Key );
         }
@@ -4148,11 +4148,11 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
           mpChildPlatformName = GetMPChildPlatformNameByProcessorName( platformName, 
             variablePath.Substring( 0, variablePath.IndexOf( "/" ) ) );
           isMPChildSystem = true;
-          IPlatformObject mp_platform = PlatformAccess.GetPlatform( mpChildPlatformName );
-          if ( mp_platform != null )
+          IPlatformObject mpChildPlatform = PlatformAccess.GetPlatform( mpChildPlatformName );
+          if ( mpChildPlatform != null )
           {
-            platformType = mp_platform.ProvidedPlatformType.ToString();
-            activeVariableDescriptionName = ( (IPlatformInformation)mp_platform ).GetPlatformInformation( PlatformInformation.POCCurrentVarDescName ) as String;
+            platformType = mpChildPlatform.ProvidedPlatformType.ToString();
+            activeVariableDescriptionName = ( (IPlatformInformation)mpChildPlatform ).GetPlatformInformation( PlatformInformation.POCCurrentVarDescName ) as String;
             return true;
           }
         }
@@ -4291,9 +4291,9 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
           IMultiprocessorPlatform mpPlatform = platform as IMultiprocessorPlatform;
           if ( mpPlatform != null )
           {
-            foreach ( IPlatformObject platformString in mpPlatform.Platforms )
+            foreach ( IPlatformObject childPlatform in mpPlatform.Platforms )
             {
-              if ( platformString.PoExperimentName == deviceName )
+              if ( childPlatform.PoExperimentName == deviceName )
               {
                 parentName = platform.PoExperimentName;
                 return true;
