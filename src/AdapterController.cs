@@ -1615,7 +1615,7 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
     }
 
     /// <summary>
-    /// Notify the adapter that the view is closed.
+    /// Notify the adapter that the view is opened or closed.
     /// </summary>
     /// <param name="elementItem">the item in navigation tree</param>
     /// <param name="isOpen">if true the item is open</param>
@@ -1768,16 +1768,14 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
         {
           if ( item.Generator == signalGen )
           {
-            Int32 id = item.ItemID;
             if ( searchTemplateItem == null )
             {
               searchTemplateItem = CreateNavigatorItem() as IDSNavigatorItem3;
             }
-            searchTemplateItem.UniqueID = id;
-            IDSNavigatorItem foundItem = ActiveExperiment.GetItem( searchTemplateItem
+            searchTemplateItem.UniqueID = item.ItemID;
+            return ActiveExperiment.GetItem( searchTemplateItem
               , (Int32)torneTec.ProjectExperimentInternalLib5.DS2XTypes.FilterConditionsEnum.DS2X_FC_DS2_SEARCH_UNIQUEID
               , (Int32)torneTec.ProjectExperimentInternalLib5.DS2XTypes.GetIconModeEnum.DS2X_GIM_NONE );
-            return foundItem;
           }
         }
       }
@@ -3220,8 +3218,7 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
     public List<IDSNavigatorItem> ReadSettings( Boolean experiment )
     {
       List<IDSNavigatorItem> navItems = new List<IDSNavigatorItem>();
-      List<String> elementNames = null;
-      elementNames = ReadProjectExperimentInformation( experiment );
+      List<String> elementNames = ReadProjectExperimentInformation( experiment );
 
       IDSNavigatorItem newItem;
       foreach ( String item in elementNames )
@@ -3387,8 +3384,7 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
       // Searches the experiment for an item of type 6 with the device name.
       filterItem.Type = 6;// Microprocessor
       filterItem.Name = deviceName;// device name
-      IDSNavigatorItem newItem = null;
-      newItem = ActiveExperiment.GetItem( filterItem
+      IDSNavigatorItem newItem = ActiveExperiment.GetItem( filterItem
         , (Int32)torneTec.ProjectExperimentInternalLib5.DS2XTypes.FilterConditionsEnum.DS2X_FC_DS2_SEARCH_NAME
         | (Int32)torneTec.ProjectExperimentInternalLib5.DS2XTypes.FilterConditionsEnum.DS2X_FC_DS2_SEARCH_TYPE
         , (Int32)torneTec.ProjectExperimentInternalLib5.DS2XTypes.GetIconModeEnum.DS2X_GIM_NONE );
@@ -4280,9 +4276,8 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
         IEnumerable<IPlatformObject> platforms = PlatformAccess.GetPlatforms( ExperimentPlatformAccessScope.Scope_Experiment );
         foreach ( IPlatformObject platform in platforms )
         {
-          // A direct match at experiment level ends the search as "not a child" before any
-          // multiprocessor children are examined, so a top-level platform wins over a child with
-          // the same name.
+          // A direct match at experiment level ends the search as "not a child"; only the
+          // children of platforms earlier in the list have been examined by then.
           if ( platform.PoExperimentName == deviceName )
           {
             return false;

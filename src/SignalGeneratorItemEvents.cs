@@ -12,7 +12,7 @@ namespace torneTec.SignalEditor.ControlDeskAdapter
     public delegate void ManagedNavigatorItemChangedEventHandler(IDSNavigatorItem item, object[] args);
 
     /// <summary>
-    /// This delegate represents the signal generator item changed event handler.
+    /// This delegate represents the navigator item event handler.
     /// </summary>
     /// <param name="item">The navigator item instance.</param>
     /// <param name="modified">Indicates that the document is modified or not.</param>
